@@ -1,0 +1,7 @@
+namespace Common.Objetos
+{
+    public class ProveedorDTO
+    {
+        public int idProveedor { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Objetos
+{
+    public class SucursalDTO
+    {
+        public int idSucursal { get; set; }
+    }
+}
