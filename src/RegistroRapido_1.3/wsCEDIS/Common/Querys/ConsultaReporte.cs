@@ -21,13 +21,13 @@ namespace Common.Querys
             consulta.Append("(case A.tipoOrden when (0) then concat(C.nombre,' ',C.apellidoPaterno,' ',C.apellidoMaterno) when (1) then concat('Sucursal: ',D.descripcion) end) as Proveedor, ");
             consulta.Append("A.consecutivo as Orden, A.vale as Vale, (Case A.metodoSurtido when 1 then 'Remisión' when 2 then 'Factura' else '' end) as 'M. Surtido', referenciaOrden as Referencia, ");
             consulta.Append("concat(F.codigoInterno,' - ',F.descripcion)  as Producto, G.descripcion as Sucursal ");
-            consulta.Append(String.Format("from orden A ",Tablas.ORDEN));
-            consulta.Append(String.Format("left join proveedor B on (A.idProveedor=B.idProveedor and A.tipoOrden = 0) ", Tablas.PROVEEDOR ));
-            consulta.Append(String.Format("left join persona C on (B.idPersona=C.idPersona) ",Tablas.PERSONA));
-            consulta.Append(String.Format("left join sucursal D on (A.idProveedor=D.idSucursal and A.tipoOrden = 1) ",Tablas.SUCURSAL ));
-            consulta.Append(String.Format("inner join productoorden E on (A.idOrden=E.idOrden) ",Tablas.PRODUCTO_ORDEN ));
-            consulta.Append(String.Format("inner	join producto F on (E.idProducto=F.idProducto) ",Tablas.PRODUCTO ));
-            consulta.Append(String.Format("inner	join sucursal G on (A.idSucursal=G.idSucursal) ",Tablas.SUCURSAL ));
+            consulta.Append(String.Format("from {0} A ",Tablas.ORDEN));
+            consulta.Append(String.Format("left join {0} B on (A.idProveedor=B.idProveedor and A.tipoOrden = 0) ", Tablas.PROVEEDOR ));
+            consulta.Append(String.Format("left join {0} C on (B.idPersona=C.idPersona) ",Tablas.PERSONA));
+            consulta.Append(String.Format("left join {0} D on (A.idProveedor=D.idSucursal and A.tipoOrden = 1) ",Tablas.SUCURSAL ));
+            consulta.Append(String.Format("inner join {0} E on (A.idOrden=E.idOrden) ",Tablas.PRODUCTO_ORDEN ));
+            consulta.Append(String.Format("inner	join {0} F on (E.idProducto=F.idProducto) ",Tablas.PRODUCTO ));
+            consulta.Append(String.Format("inner	join {0} G on (A.idSucursal=G.idSucursal) ",Tablas.SUCURSAL ));
             consulta.Append("where A.idSucursal=@idSucursal ");
 
             if (!reporteDTO.orden.tipoOrden.Equals(TipoOrden.TODAS))
